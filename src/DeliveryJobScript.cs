@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using GTA;
 using GTA.Math;
 using GTA.Native;
+using UI = GTA.UI;
 
 public class DeliveryJobScript : Script
 {

@@ -5,6 +5,7 @@ using GTA.Input;
 using GTA.Math;
 using GTA.Native;
 using GTA.UI;
+using Screen = GTA.UI.Screen;
 using System.Drawing;
 
 public class FishingScript : Script

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using GTA;
+using GTA.Math;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test plays in a fresh world with fresh statics, in an empty temporary working folder, through
+/// the same driver as the host.
+/// </summary>
+public abstract class Session : IDisposable
+{
+    private readonly string folder = Path.Combine(Path.GetTempPath(), "scripts-test-" + Guid.NewGuid().ToString("N"));
+    private readonly string previous = Directory.GetCurrentDirectory();
+    protected GameDriver Driver;
+
+    protected Session()
+    {
+        Directory.CreateDirectory(folder);
+        Directory.SetCurrentDirectory(folder);
+        File.Delete(NeedsFile);
+        Start();
+    }
+
+    /// <summary>The needs are saved beside the scripts' assembly, not in the working folder.</summary>
+    protected static string NeedsFile => Path.Combine(Path.GetDirectoryName(typeof(RestaurantScript).Assembly.Location), "NeedsSave.txt");
+
+    protected static int Money => GTA.Game.Player.Money;
+    protected static Ped Player => GTA.Game.Player.Character;
+
+    /// <summary>Loads the scripts again, as a new game session would, over the same files.</summary>
+    protected void Start() => Driver = new GameDriver(typeof(InventoryScript).Assembly);
+
+    protected void Do(params string[] commands)
+    {
+        foreach (string command in commands) Driver.Execute(command);
+    }
+
+    protected void At(Vector3 position) => Do(FormattableString.Invariant($"at {position.X} {position.Y} {position.Z}"));
+
+    /// <summary>Left-clicks the first text on screen that starts with the given words.</summary>
+    protected void Click(string text)
+    {
+        DrawnText shown = Driver.Texts.FirstOrDefault(t => t.Text.StartsWith(text));
+        Assert.True(shown != null, $"'{text}' is not on screen: " + string.Join(" | ", Driver.Texts.Select(t => t.Text)));
+        Do(FormattableString.Invariant($"click {shown.X} {shown.Y}"));
+    }
+
+    protected bool Said(string text) => Driver.Lines.Any(l => l.Contains(text));
+
+    protected static int Count(string item) => InventoryScript.Inventory.TryGetValue(item, out int n) ? n : 0;
+
+    public void Dispose()
+    {
+        Directory.SetCurrentDirectory(previous);
+        try { Directory.Delete(folder, true); } catch (IOException) { }
+        File.Delete(NeedsFile);
+    }
+}
