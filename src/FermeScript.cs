@@ -398,9 +398,8 @@ public class FermeScript : Script
     private void StartDelivery()
     {
         // Keys must match inventory names exactly, since TryCompleteDelivery looks them up by
-        // string. Casing differs here from craftNames ("Strawberry Juice" vs "Strawberry juice",
-        // "Wheat flour" vs "Wheat Flour").
-        string[] possibleItems = { "Egg", "Milk", "Appel Juice", "Strawberry Juice", "Orange Juice", "Wheat flour", "Corn Flour" };
+        // string: they are the names the harvest and craftNames give.
+        string[] possibleItems = { "Egg", "Milk", "Appel Juice", "Strawberry juice", "Orange Juice", "Wheat Flour", "Corn flour" };
         Random rnd = new Random();
         // Sorting by a random key and taking 3 picks three distinct items, so Add below never gets
         // a duplicate key.

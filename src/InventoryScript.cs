@@ -254,28 +254,21 @@ public class InventoryScript : Script
 
         if (itemName == "Tool box")
         {
-            // Uses the occupied vehicle, or else the closest one within 5 units; nothing is
-            // consumed if neither is found.
-            Vehicle veh = player.IsInVehicle() ? player.CurrentVehicle : World.GetClosestVehicle(player.Position, 5.0f);
-            if (veh != null)
-            {
-                veh.Repair();
-                RemoveItem(itemName, 1);
-                isInventoryOpen = false;
-                Notification.PostTicker("~g~Vehicle repaired !", false, false);
-            }
-            else Notification.PostTicker("~r~No vehicle nearby.", false, false);
+            // The box is taken first: the repair routine gives it back when no vehicle is within
+            // 5 units.
+            RemoveItem(itemName, 1);
+            isInventoryOpen = false;
+            ToolboxScript.StartRepairRoutine();
         }
         else if (itemName == "Jerrycan")
         {
-            Vehicle veh = player.IsInVehicle() ? player.CurrentVehicle : World.GetClosestVehicle(player.Position, 5.0f);
-            if (veh != null)
+            // The can is used up only when the tank was filled.
+            if (VehiculeScript.UseJerrican())
             {
                 RemoveItem(itemName, 1);
                 isInventoryOpen = false;
                 Notification.PostTicker("~g~Jerrycan used !", false, false);
             }
-            else Notification.PostTicker("~r~No vehicle nearby.", false, false);
         }
         // Nourriture
         else if (itemName == "Burger" || itemName == "Tacos" || itemName == "Nuggets")
@@ -285,7 +278,7 @@ public class InventoryScript : Script
             if (player.Health < player.MaxHealth)
                 player.Health = Math.Min(player.Health + 40, player.MaxHealth);
             
-            RestaurantScript.Faim = Math.Min(RestaurantScript.Faim + 35f, 100f);
+            RestaurantScript.Manger(35f);
             RemoveItem(itemName, 1);
             Notification.PostTicker("~g~You ate a " + itemName + ". (+ Hunger)", false, false);
         }
@@ -294,7 +287,7 @@ public class InventoryScript : Script
         {
             // Drinks refill stamina and add 35 thirst, capped at 100.
             Function.Call(Hash.RESTORE_PLAYER_STAMINA, Game.Player.Handle, 1.0f); // Boost
-            RestaurantScript.Soif = Math.Min(RestaurantScript.Soif + 35f, 100f);
+            RestaurantScript.Boire(35f);
             RemoveItem(itemName, 1);
             Notification.PostTicker("~b~You drank a " + itemName + ". (+ Thirst)", false, false);
         }

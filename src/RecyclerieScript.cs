@@ -513,7 +513,7 @@ public class RecyclerieScript : Script
         else if (itemName == "Cutlery") { requiredResource = "Rusty metal"; requiredLevel = 5; }
         else if (itemName == "Paper cups") { requiredResource = "Cardboard"; requiredLevel = 30; }
         else if (itemName == "Child toy") { requiredResource = "Plastic"; requiredLevel = 60; }
-        else if (itemName == "Collectible glass") { requiredResource = "glass"; requiredLevel = 100; }
+        else if (itemName == "Collectible glass") { requiredResource = "Glass"; requiredLevel = 100; }
 
         if (CurrentLevel < requiredLevel)
         {

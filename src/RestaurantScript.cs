@@ -41,7 +41,7 @@ public class RestaurantScript : Script
     private string hoveredItem = null;
 
     // Listes logiques et palettes de couleurs
-    private string[] menuItems = { "Burger", "Tacos", "Nuggets", "Cola", "Orange juice", "Water" }; // Tu peux renommer les items ici
+    private string[] menuItems = { "Burger", "Tacos", "Nuggets", "Cola", "Orange Soda", "Water" }; // Tu peux renommer les items ici
     /// <summary>
     /// One price for every item, so a quantity of 3 costs 600.
     /// </summary>

@@ -1,3 +1,4 @@
+global using GTA;
 using System;
 using System.IO;
 using System.Linq;
@@ -50,6 +51,19 @@ public abstract class Session : IDisposable
     }
 
     protected bool Said(string text) => Driver.Lines.Any(l => l.Contains(text));
+
+    protected bool Shows(string text) => Driver.Texts.Any(t => t.Text.StartsWith(text));
+
+    /// <summary>Where the blip that draws the GPS route points.</summary>
+    protected Vector3 Route => Driver.Blips.Single(b => b.ShowRoute).Position;
+
+    /// <summary>The save files sit in the working folder, named with a backslash as the scripts write them.</summary>
+    protected static void Save(string name, params string[] lines) => File.WriteAllLines("scripts\\" + name, lines);
+
+    protected static string[] Saved(string name) => File.ReadAllLines("scripts\\" + name);
+
+    /// <summary>A vehicle standing where the player is, as one met in the street.</summary>
+    protected static Vehicle Car(string model = "asea") => World.CreateVehicle(new Model(model), Player.Position);
 
     protected static int Count(string item) => InventoryScript.Inventory.TryGetValue(item, out int n) ? n : 0;
 
