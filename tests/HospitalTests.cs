@@ -10,6 +10,22 @@ public class HospitalTests : Session
         Assert.Equal(200, Player.Health);
         Assert.Equal(500, Money);
         Assert.Equal(16, Driver.Scripts.Count);
-        Assert.DoesNotContain(Driver.Lines, l => l.StartsWith("error:"));
+    }
+
+    [Fact]
+    public void No_care_in_a_vehicle_without_the_money_or_at_full_health()
+    {
+        Do("money 2000", "health 120", "at 298.261 -584.098 43.261");
+        Car();
+        Do("enter", "key E");
+        Assert.Equal(120, Player.Health);
+
+        Do("leave", "money 1499", "key E");
+        Assert.True(Said("You don't have enough money."));
+        Assert.Equal(120, Player.Health);
+
+        Do("health 200", "money 2000", "key E");
+        Assert.True(Said("You are already in perfect health !"));
+        Assert.Equal(2000, Money);
     }
 }

@@ -42,12 +42,15 @@ public abstract class Session : IDisposable
 
     protected void At(Vector3 position) => Do(FormattableString.Invariant($"at {position.X} {position.Y} {position.Z}"));
 
-    /// <summary>Left-clicks the first text on screen that starts with the given words.</summary>
+    /// <summary>
+    /// Left-clicks the first text on screen that starts with the given words, then lets a frame
+    /// draw what the click changed (some menus draw before they read the mouse).
+    /// </summary>
     protected void Click(string text)
     {
         DrawnText shown = Driver.Texts.FirstOrDefault(t => t.Text.StartsWith(text));
         Assert.True(shown != null, $"'{text}' is not on screen: " + string.Join(" | ", Driver.Texts.Select(t => t.Text)));
-        Do(FormattableString.Invariant($"click {shown.X} {shown.Y}"));
+        Do(FormattableString.Invariant($"click {shown.X} {shown.Y}"), "frame");
     }
 
     protected bool Said(string text) => Driver.Lines.Any(l => l.Contains(text));
@@ -67,10 +70,12 @@ public abstract class Session : IDisposable
 
     protected static int Count(string item) => InventoryScript.Inventory.TryGetValue(item, out int n) ? n : 0;
 
+    /// <summary>No script may fail in any test.</summary>
     public void Dispose()
     {
         Directory.SetCurrentDirectory(previous);
         try { Directory.Delete(folder, true); } catch (IOException) { }
         File.Delete(NeedsFile);
+        Assert.DoesNotContain(Driver.Lines, l => l.StartsWith("error:"));
     }
 }
