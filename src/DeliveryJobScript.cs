@@ -197,6 +197,7 @@ public class DeliveryJobScript : Script
                 // Cleared before AdvanceStep so the next frame goes back to the normal mission
                 // logic instead of advancing again while progress is still 1.0.
                 isActionLoading = false;
+                StopCarryingBoxRoutine();
                 AdvanceStep(); // Complete delivery step!
             }
         }
@@ -279,6 +280,7 @@ public class DeliveryJobScript : Script
                                 {
                                     isActionLoading = true;
                                     actionStartTime = Game.GameTime;
+                                    StartCarryingBoxRoutine();
                                 }
                             }
                             else
@@ -310,6 +312,7 @@ public class DeliveryJobScript : Script
                                 {
                                     isActionLoading = true;
                                     actionStartTime = Game.GameTime;
+                                    StartCarryingBoxRoutine();
                                 }
                             }
                             else
