@@ -112,7 +112,5 @@ namespace GTA
         }
 
         internal void PostTicker(string text) => print("ticker: " + text);
-
-        internal void Print(string line) => print(line);
     }
 }
