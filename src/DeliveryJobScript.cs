@@ -458,7 +458,7 @@ public class DeliveryJobScript : Script
             AddXP(mission.XPReward); 
         }
 
-        string xpNotification = mission.XPReward > 0 ? $"(~b+ {mission.XPReward} XP~w~)" : "";
+        string xpNotification = mission.XPReward > 0 ? $"(~b~+ {mission.XPReward} XP~w~)" : "";
         UI.Notification.PostTicker($"~g~Sucessful tour !~w~ Gain : {mission.MoneyReward}$ {xpNotification}.", true);
         // Clearing the flags last keeps currentMissionIndex valid for the reward lookup above.
         isOnMission = false;

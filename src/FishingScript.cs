@@ -103,7 +103,7 @@ public class FishingScript : Script
 
                 if (player.Position.DistanceTo(sellLocation) < 1.5f)
                 {
-                    Screen.ShowSubtitle("Push ~b~E~w~ to cast your line.", 2500);
+                    Screen.ShowSubtitle("Push ~b~E~w~ to sell your fish.", 2500);
                     if (Controls.IsDisabledControlJustPressed(ControlType.Player, ControlAction.Context))
                     {
                         isSellMenuOpen = true;

@@ -28,6 +28,7 @@ public class DeliveryTests : Session
         Do("enter", "key E");
 
         Assert.Equal(150, Money);
+        Assert.True(Said("Gain : 150$ (~b~+ 300 XP~w~)."));
         Assert.False(truck.Exists());
         Assert.Equal(new[] { "1:300" }, Saved("DeliveryJobSave.txt"));
     }

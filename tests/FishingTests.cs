@@ -11,7 +11,9 @@ public class FishingTests : Session
         Do(Spot, "key E", "wait 6000");
         Assert.Equal(1, Count("Goldfish"));
 
-        Do(Fishmonger, "key E");
+        Do(Fishmonger);
+        Assert.Equal("Push ~b~E~w~ to sell your fish.", Driver.Subtitle);
+        Do("key E");
         Click("Goldfish");
         Assert.Equal(30, Money);
         Assert.Equal(0, Count("Goldfish"));

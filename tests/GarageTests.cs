@@ -14,6 +14,7 @@ public class GarageTests : Session
         car.Mods.PrimaryColor = (VehicleColor)12;
         car.Mods.WindowTint = (VehicleWindowTint)3;
         car.Mods[VehicleModType.FrontWheel].Index = 7;
+        car.Mods[VehicleModType.Engine].Index = 2;
         car.Mods[VehicleModType.FrontWheel].Variation = true;
         car.Mods[VehicleToggleModType.Turbo].IsInstalled = true;
         Do("enter", "key E");
@@ -30,6 +31,7 @@ public class GarageTests : Session
         Assert.Equal((VehicleColor)12, back.Mods.PrimaryColor);
         Assert.Equal((VehicleWindowTint)3, back.Mods.WindowTint);
         Assert.Equal(7, back.Mods[VehicleModType.FrontWheel].Index);
+        Assert.Equal(2, back.Mods[VehicleModType.Engine].Index);
         Assert.True(back.Mods[VehicleModType.RearWheel].Variation);
         Assert.True(back.Mods[VehicleToggleModType.Turbo].IsInstalled);
         Assert.False(back.Mods[VehicleToggleModType.XenonHeadlights].IsInstalled);

@@ -27,7 +27,12 @@ namespace GTA
 
     public enum VehicleWindowTint { }
 
-    public enum VehicleModType { FrontWheel = 23, RearWheel = 24 }
+    public enum VehicleModType
+    {
+        Spoilers = 0, FrontBumper = 1, RearBumper = 2, SideSkirt = 3, Exhaust = 4, Frame = 5, Grille = 6, Hood = 7,
+        Fender = 8, RightFender = 9, Roof = 10, Engine = 11, Brakes = 12, Transmission = 13, Horns = 14,
+        Suspension = 15, Armor = 16, FrontWheel = 23, RearWheel = 24
+    }
 
     public enum VehicleToggleModType { Turbo = 18, XenonHeadlights = 22 }
 
