@@ -2,7 +2,6 @@ global using GTA;
 using System;
 using System.IO;
 using System.Linq;
-using GTA;
 using GTA.Math;
 using Xunit;
 
