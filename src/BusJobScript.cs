@@ -199,12 +199,18 @@ public class BusJobScript : Script
         // Spawn du bus directement à l'arrêt de terminus
         Model busModel = new Model(VehicleHash.Bus);
         busModel.Request(1000);
-        // If the model is not loaded within the 1000 ms request, no bus is created, but the
-        // mission still starts and the player is told to get back on a bus that does not exist.
+        // If the model is not loaded within the 1000 ms request, no bus is created and the
+        // service does not start.
         if (busModel.IsLoaded)
         {
             activeBus = World.CreateVehicle(busModel, mission.Stops[0], mission.SpawnHeading);
             Game.Player.Character.SetIntoVehicle(activeBus, VehicleSeat.Driver);
+        }
+        else
+        {
+            isOnMission = false;
+            Notification.PostTicker("~r~Error :~w~ The bus could not be loaded.", false, false);
+            return;
         }
 
         UpdateStopBlip();

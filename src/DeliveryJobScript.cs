@@ -231,6 +231,17 @@ public class DeliveryJobScript : Script
             }
             else if (isOnMission)
             {
+                // A destroyed or vanished truck can never be parked, so the tour ends unpaid.
+                if (activeTruck == null || !activeTruck.Exists() || activeTruck.IsDead)
+                {
+                    if (activeTrailer != null && activeTrailer.Exists()) activeTrailer.Delete();
+                    if (activeStepBlip != null && activeStepBlip.Exists()) activeStepBlip.Delete();
+                    isOnMission = false;
+                    currentMissionIndex = -1;
+                    currentStepIndex = -1;
+                    UI.Notification.PostTicker("~r~Your truck has been destroyed. End of the tour.", false);
+                    return;
+                }
                // Only valid while isOnMission is true. EndMission resets both indices to -1 when
                // it clears that flag.
                DeliveryMission currentMission = ReadyMissions[currentMissionIndex];
@@ -381,8 +392,8 @@ public class DeliveryJobScript : Script
             return;
         }
 
-        // The menu is closed and mission state is set before anything is spawned, so the next tick
-        // draws the first step even if a spawn fails.
+        // The menu is closed and mission state is set before anything is spawned; a truck that
+        // fails to load ends the start below.
         isMenuOpen = false;
         isOnMission = true;
         currentMissionIndex = index;
@@ -392,12 +403,18 @@ public class DeliveryJobScript : Script
         // Spawn Truck
         Model truckHash = new Model(mission.TruckModel);
         truckHash.Request(1000);
-        // If the model does not load within one second, no truck is created and activeTruck keeps
-        // its previous value.
+        // If the model does not load within one second, no truck is created and the mission does
+        // not start.
         if (truckHash.IsLoaded)
         {
             activeTruck = World.CreateVehicle(truckHash, mission.TruckSpawn, mission.TruckHeading);
             Game.Player.Character.SetIntoVehicle(activeTruck, VehicleSeat.Driver);
+        }
+        else
+        {
+            isOnMission = false;
+            UI.Notification.PostTicker("~r~Error :~w~ The truck could not be loaded.", false);
+            return;
         }
 
         // Spawn Trailer (if model is defined)

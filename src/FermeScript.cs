@@ -210,8 +210,7 @@ public class FermeScript : Script
 
                 World.DrawMarker(MarkerType.VerticalCylinder, fieldTarget - new Vector3(0, 0, 1.0f), Vector3.Zero, Vector3.Zero, new Vector3(4.0f, 4.0f, 1f), Color.FromArgb(120, 241, 196, 15));
                 
-                // The row only counts while the player is driving the spawned tractor. If the
-                // tractor model failed to load, activeTractor is null and no row can be collected.
+                // The row only counts while the player is driving the spawned tractor.
                 if (player.IsInVehicle(activeTractor) && player.Position.DistanceTo(fieldTarget) < 4.5f)
                 {
                     // Each reached row gives exactly one unit of the mission type ("Wheat" or
@@ -358,13 +357,19 @@ public class FermeScript : Script
         currentFieldIndex = 0;
 
         Model tractorModel = new Model("tractor2");
-        // Request waits up to 1000 ms. If the model is still not loaded, no tractor is spawned,
-        // but the mission stays active.
+        // Request waits up to 1000 ms. If the model is still not loaded, no tractor is spawned
+        // and the mission does not start.
         tractorModel.Request(1000); 
         if (tractorModel.IsLoaded)
         {
             activeTractor = World.CreateVehicle(tractorModel, tractorSpawn, tractorHeading);
             Game.Player.Character.SetIntoVehicle(activeTractor, VehicleSeat.Driver); 
+        }
+        else
+        {
+            isTractorMissionActive = false;
+            GTA.UI.Notification.PostTicker("~r~Error :~w~ The tractor could not be loaded.", false, false);
+            return;
         }
 
         Model trailerModel = new Model("raketrailer");
@@ -372,8 +377,7 @@ public class FermeScript : Script
         if (trailerModel.IsLoaded)
         {
             activeTrailer = World.CreateVehicle(trailerModel, trailerSpawn, trailerHeading);
-            // The trailer is attached to activeTractor. This line relies on the tractor having
-            // spawned above.
+            // The trailer is attached to activeTractor, which spawned above.
             Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, activeTractor.Handle, activeTrailer.Handle, 10.0f);
         }
 

@@ -139,7 +139,7 @@ public class FishingScript : Script
         if (rodModel.IsLoaded)
         {
             fishingRodProp = World.CreateProp(rodModel, player.Position, false, false);
-            int rightHandBone = 33901;
+            int rightHandBone = player.Bones[Bone.SkelRightHand].Index;
             Function.Call(Hash.ATTACH_ENTITY_TO_ENTITY, fishingRodProp.Handle, player.Handle, rightHandBone, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, true, true, false, true, 1, true);
         }
     }

@@ -448,7 +448,7 @@ public class GarageScript : Script
         string plate = veh.Mods.LicensePlate.Trim();
 
         // The trimmed plate is the key, so parking a vehicle with a plate already in the list
-        // overwrites that entry rather than adding another.
+        // overwrites that entry, model included, rather than adding another.
         var existing = MyVehicles.FirstOrDefault(v => v.Plate == plate);
         if (existing == null)
         {
@@ -459,6 +459,11 @@ public class GarageScript : Script
                 Hash = veh.Model.Hash
             };
             MyVehicles.Add(existing);
+        }
+        else if (existing.Hash != veh.Model.Hash)
+        {
+            existing.Name = Game.GetLocalizedString(veh.DisplayName);
+            existing.Hash = veh.Model.Hash;
         }
 
         // The mod kit must be installed before mod indices are read or set; without it the game
@@ -613,23 +618,23 @@ public class GarageScript : Script
     {
         if (File.Exists(SavePath))
         {
-            // Any parse failure stops the load at that line, keeping the vehicles already added
-            // and dropping the rest of the file.
+            // A line that does not parse is skipped, and the lines after it still load.
             try
             {
                 string[] lines = File.ReadAllLines(SavePath);
                 foreach (string line in lines)
                 {
                     string[] parts = line.Split('|');
-                    if (parts.Length >= 6)
+                    if (parts.Length >= 6 && int.TryParse(parts[1], out int hash) && int.TryParse(parts[2], out int color1)
+                        && int.TryParse(parts[3], out int color2) && bool.TryParse(parts[4], out bool isOut))
                     {
                         MyVehicles.Add(new SavedVehicle()
                         {
                             Plate = parts[0],
-                            Hash = int.Parse(parts[1]),
-                            Color1 = int.Parse(parts[2]),
-                            Color2 = int.Parse(parts[3]),
-                            IsOut = bool.Parse(parts[4]),
+                            Hash = hash,
+                            Color1 = color1,
+                            Color2 = color2,
+                            IsOut = isOut,
                             Name = parts[5],
                             ModsData = parts.Length >= 7 ? parts[6] : ""
                         });

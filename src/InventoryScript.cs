@@ -234,6 +234,8 @@ public class InventoryScript : Script
                 if (mouseX >= 0.75f && mouseX <= 0.95f && mouseY >= 0.42f && mouseY <= 0.50f)
                 {
                     UseItem(selectedItem);
+                    // The last unit used leaves nothing to select, as after a delete.
+                    if (!Inventory.ContainsKey(selectedItem)) selectedItem = null;
                 }
                 // Bouton "DELETE" (Y entre 0.51 et 0.59)
                 if (mouseX >= 0.75f && mouseX <= 0.95f && mouseY >= 0.51f && mouseY <= 0.59f)
@@ -309,14 +311,14 @@ public class InventoryScript : Script
     }
 
     /// <summary>
-    /// The amount typed in goes straight to RemoveItem; text that does not parse as an integer
+    /// The amount typed in goes straight to RemoveItem; text that is not a positive integer
     /// leaves the inventory and selection unchanged.
     /// </summary>
     private void DropItemPrompt(string itemName)
     {
         string input = GetUserInput("Quantity to remove:", "0");
         int amount;
-        if (int.TryParse(input, out amount))
+        if (int.TryParse(input, out amount) && amount > 0)
         {
             RemoveItem(itemName, amount);
             selectedItem = null;

@@ -31,6 +31,8 @@ public class MineScript : Script
     /// </summary>
     private int harvestDuration = 5000;
     private Prop pickaxeProp = null;
+    // One generator for the quantity and the ore, so the two rolls are not drawn from the same seed.
+    private System.Random random = new System.Random();
 
     private bool isCraftMenuOpen = false;
     private bool isSellMenuOpen = false;
@@ -209,7 +211,7 @@ public class MineScript : Script
             pickaxeProp = null;
         }
 
-        int quantity = new System.Random().Next(2, 6);
+        int quantity = random.Next(2, 6);
         string drop = CalculateHarvestDrop();
 
         InventoryScript.AddItem(drop, quantity);
@@ -224,7 +226,7 @@ public class MineScript : Script
     /// </summary>
     private string CalculateHarvestDrop()
     {
-        System.Random rnd = new System.Random();
+        System.Random rnd = random;
         int roll = rnd.Next(1, 101);
 
         // Level tiers are checked highest first, so each level falls into exactly one table.

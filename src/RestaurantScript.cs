@@ -312,15 +312,15 @@ public class RestaurantScript : Script
         string res = InventoryScript.GetUserInput("How many ?", "1");
 
         int qty;
-        // An empty, non-numeric or zero-or-less answer cancels the purchase silently. A very large
-        // quantity can overflow qty times itemPrice.
+        // An empty, non-numeric or zero-or-less answer cancels the purchase silently. The total
+        // is worked out in long, so a very large quantity cannot wrap around.
         if (int.TryParse(res, out qty) && qty > 0)
         {
-            int total = qty * itemPrice;
+            long total = (long)qty * itemPrice;
             // Money is checked before anything is taken, so a failed purchase changes nothing.
             if (Game.Player.Money >= total)
             {
-                Game.Player.Money -= total;
+                Game.Player.Money -= (int)total;
                 InventoryScript.AddItem(itemName, qty);
                 GTA.UI.Notification.PostTicker($"~g~Succes:~w~You bought {qty}x {itemName}.", false, false);
             }

@@ -104,6 +104,7 @@ public class TaxiJobScript : Script
             isOnDuty = true;
             Notification.PostTicker("~w~ Have a good trip !", false, false);
         }
+        taxiModel.MarkAsNoLongerNeeded();
     }
 
     private void EndTaxiService()

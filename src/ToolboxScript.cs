@@ -52,11 +52,11 @@ public class ToolboxScript : Script
 
         if (int.TryParse(inputAmount, out int qty) && qty > 0)
         {
-            // For a large quantity, qty * 500 can overflow int and wrap around.
-            int total = qty * 500;
+            // Worked out in long, so a large quantity cannot wrap around to a small price.
+            long total = (long)qty * 500;
             if (Game.Player.Money >= total)
             {
-                Game.Player.Money -= total;
+                Game.Player.Money -= (int)total;
                 InventoryScript.AddItem("Tool box", qty);
                 Notification.PostTicker($"~g~Succes:~w~ You bought {qty} tool boxes for {total}$.", false, false);
             }

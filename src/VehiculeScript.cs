@@ -83,7 +83,7 @@ public class VehiculeScript : Script
         jerricanLocations.Add(new Vector3(-2074.782f, -329.766f, 13.316f));
         jerricanLocations.Add(new Vector3(642.698f, 263.317f, 103.296f));
         jerricanLocations.Add(new Vector3(1167.947f, -323.383f, 69.286f));
-        jerricanLocations.Add(new Vector3(1211.338f, 1389.711f, 35.377f));
+        jerricanLocations.Add(new Vector3(1211.338f, -1389.711f, 35.377f));
         jerricanLocations.Add(new Vector3(818.049f, -1039.659f, 26.751f));
         jerricanLocations.Add(new Vector3(-2544.150f, 2316.945f, 33.216f));
         jerricanLocations.Add(new Vector3(249.012f, 2598.477f, 44.999f));

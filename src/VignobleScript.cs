@@ -88,7 +88,7 @@ public class VignobleScript : Script
         // Récolte
         Blip vBlip = World.CreateBlip(harvestLocation);
         Function.Call(Hash.SET_BLIP_SPRITE, vBlip.Handle, 478); // Raisin
-        Function.Call(Hash.SET_BLIP_SCALE, vBlip.Handle, 27);
+        Function.Call(Hash.SET_BLIP_COLOUR, vBlip.Handle, 27);
         Function.Call(Hash.SET_BLIP_AS_SHORT_RANGE, vBlip.Handle, true);
         Function.Call(Hash.BEGIN_TEXT_COMMAND_SET_BLIP_NAME, "STRING");
         Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, "Vines (Harvest)");
@@ -97,7 +97,7 @@ public class VignobleScript : Script
         // Fabrication
         Blip cBlip = World.CreateBlip(craftLocation);
         Function.Call(Hash.SET_BLIP_SPRITE, cBlip.Handle, 93); // Bouteille
-        Function.Call(Hash.SET_BLIP_SCALE, cBlip.Handle, 27);
+        Function.Call(Hash.SET_BLIP_COLOUR, cBlip.Handle, 27);
         Function.Call(Hash.SET_BLIP_AS_SHORT_RANGE, cBlip.Handle, true);
         Function.Call(Hash.BEGIN_TEXT_COMMAND_SET_BLIP_NAME, "STRING");
         Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, "Press (Craft)");
@@ -106,7 +106,7 @@ public class VignobleScript : Script
         // Vente
         Blip sBlip = World.CreateBlip(sellLocation);
         Function.Call(Hash.SET_BLIP_SPRITE, sBlip.Handle, 500); // Dollar
-        Function.Call(Hash.SET_BLIP_SCALE, sBlip.Handle, 27);
+        Function.Call(Hash.SET_BLIP_COLOUR, sBlip.Handle, 27);
         Function.Call(Hash.SET_BLIP_AS_SHORT_RANGE, sBlip.Handle, true);
         Function.Call(Hash.BEGIN_TEXT_COMMAND_SET_BLIP_NAME, "STRING");
         Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, "Wine buyer");
@@ -279,8 +279,9 @@ public class VignobleScript : Script
         craftStartTime = Game.GameTime;
 
         Ped player = Game.Player.Character;
-        // Reuses the harvest animation dictionary without requesting it. Crafting never calls
-        // StartHarvest, which is the only place that loads it.
+        // Reuses the harvest animation dictionary, loaded here too for a craft before any harvest.
+        Function.Call(Hash.REQUEST_ANIM_DICT, "amb@prop_human_bum_bin@base");
+        while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, "amb@prop_human_bum_bin@base")) Script.Yield();
         player.Task.PlayAnimation("amb@prop_human_bum_bin@base", "base", 8.0f, -8.0f, -1, AnimationFlags.Loop, 0.0f);
     }
 

@@ -48,6 +48,23 @@ public class DeliveryTests : Session
     }
 
     [Fact]
+    public void A_wrecked_truck_ends_the_tour_unpaid_and_the_hub_opens_again()
+    {
+        Save("DeliveryJobSave.txt", "5:0");
+        Start();
+        Do(Hub, "key E");
+        Click("Vehicle transport");
+        Do("wreck", "frame");
+
+        Assert.True(Said("Your truck has been destroyed."));
+        Assert.DoesNotContain(Driver.Blips, b => b.ShowRoute);
+        Assert.Single(Driver.Vehicles);
+        Do("leave", Hub, "key E", "frame");
+        Assert.True(Shows("Restaurant delivery"));
+        Assert.Equal(0, Money);
+    }
+
+    [Fact]
     public void A_trailer_mission_spawns_truck_and_trailer_and_xp_stops_at_level_100()
     {
         Save("DeliveryJobSave.txt", "99:49900");

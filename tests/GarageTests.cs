@@ -71,12 +71,26 @@ public class GarageTests : Session
     }
 
     [Fact]
-    public void Loading_stops_at_a_bad_line()
+    public void A_bad_line_is_skipped_and_the_lines_after_it_load()
     {
         Save("GarageSave.txt", "AAA|1|0|0|False|ONE|", "BBB|x|0|0|False|TWO|", "CCC|3|0|0|False|THREE|", "short|line");
         Start();
 
-        Assert.Equal("AAA", GarageScript.MyVehicles.Single().Plate);
+        Assert.Equal(new[] { "AAA", "CCC" }, GarageScript.MyVehicles.Select(v => v.Plate));
+    }
+
+    [Fact]
+    public void Another_model_parked_under_a_listed_plate_replaces_the_stored_model()
+    {
+        Save("GarageSave.txt", "12ABC345|" + new Model("adder").Hash + "|0|0|True|ADDER|");
+        Start();
+        Do(CarPark);
+        Car().Mods.LicensePlate = "12ABC345";
+        Do("enter", "key E");
+        Click("[ Parc the vehicle ]");
+
+        Assert.StartsWith("12ABC345|" + new Model("asea").Hash + "|", Saved("GarageSave.txt").Single());
+        Assert.Contains("|ASEA|", Saved("GarageSave.txt").Single());
     }
 
     [Fact]

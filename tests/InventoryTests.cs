@@ -40,6 +40,18 @@ public class InventoryTests : Session
     }
 
     [Fact]
+    public void The_last_unit_eaten_cannot_be_used_again()
+    {
+        Save("InventorySave.txt", "Burger:1");
+        Start();
+        Do("health 100", "key I");
+        Click("Burger");
+        Do("click 0.85 0.46", "click 0.85 0.46");
+
+        Assert.Equal(140, Player.Health);
+    }
+
+    [Fact]
     public void Other_items_cannot_be_consumed_and_are_kept()
     {
         Save("InventorySave.txt", "Coal:2");

@@ -21,6 +21,9 @@ public class ToolboxTests : Session
 
         Do("money 5000", "key E");
         Assert.Equal(5000, Money);
+
+        Do("type 4294968", "key E");
+        Assert.Equal(5000, Money);
         Assert.Equal(0, Count("Tool box"));
     }
 

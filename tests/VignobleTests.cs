@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class VignobleTests : Session
@@ -25,6 +26,8 @@ public class VignobleTests : Session
         Click("Grape juice");
         Assert.Equal(30, Money);
         Assert.Equal(new[] { "1:50" }, Saved("VignobleSave.txt"));
+        string[] places = { "Vines (Harvest)", "Press (Craft)", "Wine buyer" };
+        Assert.Equal(3, Driver.Blips.Count(b => places.Contains(b.Name) && b.Color == (BlipColor)27));
     }
 
     [Fact]

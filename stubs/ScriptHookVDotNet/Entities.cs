@@ -243,6 +243,8 @@ namespace GTA
             if (IsValid) WorldState.Current.LoadedModels.Add(Hash);
         }
 
+        public void MarkAsNoLongerNeeded() { }
+
         internal static int Joaat(string text)
         {
             uint h = 0;
