@@ -23,7 +23,6 @@ namespace HospitalMod
         public HospitalHealSystem()
         {
             Tick += OnTick;
-            KeyDown += OnKeyDown;
             // An interval of 0 runs OnTick every frame. The marker and help text must be drawn
             // each frame, or they flicker.
             Interval = 0;
@@ -68,14 +67,15 @@ namespace HospitalMod
                 {
                     // Affiche le texte d'aide
                     DisplaySubtitleNative($"Push ~INPUT_CONTEXT~ to get treated (~g~{HealCost}$~w~).");
+                    // The context control is the key the prompt shows, on any device or binding.
+                    if (Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, 51)) OnKeyDown(this, new KeyEventArgs(Keys.E));
                 }
             }
         }
 
         private void OnKeyDown(object sender, KeyEventArgs e)
         {
-            // Reads the keyboard E key through Windows Forms, not the game's context control, so a
-            // rebound context control does not trigger a heal.
+            // Called from OnTick when the context control is pressed at the marker.
             if (e.KeyCode == Keys.E)
             {
                 Ped player = Game.Player?.Character;
