@@ -1108,11 +1108,10 @@ namespace ConcessionnaireMod
 
             Model vehicleModel = new Model(vehData.SpawnName);
             // Request waits up to 2000 ms for the model to load. If the name is unknown or loading
-            // takes too long, the validity check below rejects the purchase before any money is
-            // taken.
+            // takes too long, the check below rejects the purchase before any money is taken.
             vehicleModel.Request(2000);
 
-            if (!vehicleModel.IsValid)
+            if (!vehicleModel.IsValid || !vehicleModel.IsLoaded)
             {
                 GTA.UI.Notification.PostTicker("~r~Error : Model not found.", true, true);
                 return;
@@ -1123,6 +1122,7 @@ namespace ConcessionnaireMod
             Game.Player.Money -= vehData.Price;
 
             var spawnedVeh = World.CreateVehicle(vehicleModel, SpawnPos, SpawnHeading);
+            vehicleModel.MarkAsNoLongerNeeded();
             if (spawnedVeh != null)
             {
                 // IsPersistent keeps the bought vehicle from being cleaned up by the game once the
@@ -1154,6 +1154,7 @@ namespace ConcessionnaireMod
             // The test vehicle is not made persistent, so the game may remove it. HandleTestLogic
             // treats a vehicle that no longer exists as the end of the test.
             _testVehicle = World.CreateVehicle(vehicleModel, SpawnPos, SpawnHeading);
+            vehicleModel.MarkAsNoLongerNeeded();
 
             if (_testVehicle != null)
             {
