@@ -146,6 +146,16 @@ public class BusJobScript : Script
         // Gestion des arrêts et du terminus
         if (isOnMission && !isBoarding)
         {
+            // A destroyed or vanished bus can never reach the terminus, so the service ends unpaid.
+            if (activeBus == null || !activeBus.Exists() || activeBus.IsDead)
+            {
+                if (activeStopBlip != null && activeStopBlip.Exists()) activeStopBlip.Delete();
+                isOnMission = false;
+                currentMissionIndex = -1;
+                currentStopIndex = -1;
+                Notification.PostTicker("~r~Your bus has been destroyed. End of service.", false, false);
+                return;
+            }
             BusMission current = missions[currentMissionIndex];
             Vector3 targetStop = current.Stops[currentStopIndex];
 

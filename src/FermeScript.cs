@@ -200,7 +200,15 @@ public class FermeScript : Script
 
         if (isTractorMissionActive)
         {
-            if (!isReturningTractor)
+            // A destroyed or vanished tractor can never be parked, so the mission ends.
+            if (activeTractor == null || !activeTractor.Exists() || activeTractor.IsDead)
+            {
+                if (activeTrailer != null) activeTrailer.Delete();
+                if (activeFieldBlip != null) activeFieldBlip.Delete();
+                isTractorMissionActive = false;
+                GTA.UI.Notification.PostTicker("~r~Your tractor has been destroyed. End of the mission.", false, false);
+            }
+            else if (!isReturningTractor)
             {
                 // Any mission type other than "Wheat" falls through to the corn list.
                 List<Vector3> currentFields = (tractorMissionType == "Wheat") ? bleMarkers : maisMarkers;
@@ -240,8 +248,8 @@ public class FermeScript : Script
                     Screen.ShowSubtitle("Press ~r~E~w~ to park the tractor.");
                     if (Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, 51))
                     {
-                        // Deleting the tractor, trailer and blip here is the only cleanup of
-                        // mission entities. isReturningTractor stays true, and StartTractorMission
+                        // Deleting the tractor, trailer and blip here cleans up a finished
+                        // mission. isReturningTractor stays true, and StartTractorMission
                         // resets it.
                         if (activeTractor != null) activeTractor.Delete();
                         if (activeTrailer != null) activeTrailer.Delete();
@@ -256,7 +264,14 @@ public class FermeScript : Script
         if (isDeliveryActive)
         {
             DrawDeliveryUI();
-            if (deliveryStep == 0)
+            // A destroyed or vanished van can never be parked, so the delivery ends unpaid.
+            if (activeDeliveryTruck == null || !activeDeliveryTruck.Exists() || activeDeliveryTruck.IsDead)
+            {
+                if (deliveryDestBlip != null) deliveryDestBlip.Delete();
+                isDeliveryActive = false;
+                GTA.UI.Notification.PostTicker("~r~Your van has been destroyed. End of the delivery.", false, false);
+            }
+            else if (deliveryStep == 0)
             {
                 World.DrawMarker(MarkerType.VerticalCylinder, deliveryDropoffPoint - new Vector3(0, 0, 1.0f), Vector3.Zero, Vector3.Zero, new Vector3(3f, 3f, 1f), Color.FromArgb(120, 255, 105, 180));
                 // Goods can only be handed over on foot, within 3.5 of the drop-off.

@@ -24,6 +24,20 @@ public class BusTests : Session
     }
 
     [Fact]
+    public void A_wrecked_bus_ends_the_service_unpaid_and_the_menu_opens_again()
+    {
+        Do(Depot, "key E");
+        Click("Line 1");
+        Do("wreck", "frame");
+
+        Assert.True(Said("Your bus has been destroyed."));
+        Assert.DoesNotContain(Driver.Blips, b => b.ShowRoute);
+        Do("leave", Depot, "key E", "frame");
+        Assert.True(Shows("Line 1"));
+        Assert.Equal(0, Money);
+    }
+
+    [Fact]
     public void A_locked_line_is_refused_and_a_moving_bus_does_not_board()
     {
         Do(Depot, "key E");

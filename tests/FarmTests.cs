@@ -36,6 +36,22 @@ public class FarmTests : Session
     }
 
     [Fact]
+    public void A_wrecked_tractor_or_van_ends_its_mission_and_a_new_one_can_start()
+    {
+        Do("at 2416.421 4993.414 46.188", "key E");
+        Click("Mission : Wheat field");
+        Do("wreck", "frame");
+        Assert.True(Said("Your tractor has been destroyed."));
+        Assert.DoesNotContain(Driver.Blips, b => b.ShowRoute);
+
+        Do("leave", Deliveries, "key E", "wreck", "frame");
+        Assert.True(Said("Your van has been destroyed."));
+        Assert.DoesNotContain(Driver.Blips, b => b.ShowRoute);
+        Do("leave", Deliveries, "key E");
+        Assert.True(Player.IsInVehicle());
+    }
+
+    [Fact]
     public void The_workshop_turns_10_of_an_ingredient_into_1_product_over_5_seconds()
     {
         Save("InventorySave.txt", "Wheat:12");
