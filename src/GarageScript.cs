@@ -549,10 +549,10 @@ public class GarageScript : Script
                                 // 11.
                                 if (Enum.TryParse(modDetails[0], out VehicleModType modType))
                                 {
-                                    // int.Parse throws on a bad index here, which aborts the rest
-                                    // of the restore and the IsOut update below.
-                                    int modIndex = int.Parse(modDetails[1]);
-                                    veh.Mods[modType].Index = modIndex;
+                                    // A bad index is skipped, so the rest of the restore and the
+                                    // IsOut update below still run.
+                                    if (int.TryParse(modDetails[1], out int modIndex))
+                                        veh.Mods[modType].Index = modIndex;
                                 }
                             }
                         }

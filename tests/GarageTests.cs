@@ -73,10 +73,15 @@ public class GarageTests : Session
     [Fact]
     public void A_bad_line_is_skipped_and_the_lines_after_it_load()
     {
-        Save("GarageSave.txt", "AAA|1|0|0|False|ONE|", "BBB|x|0|0|False|TWO|", "CCC|3|0|0|False|THREE|", "short|line");
+        Save("GarageSave.txt", "AAA|1|0|0|False|ONE|", "BBB|x|0|0|False|TWO|", "CCC|" + new Model("adder").Hash + "|0|0|False|THREE|11:x,12:1;0;0;0;0;False;False;False", "short|line");
         Start();
-
         Assert.Equal(new[] { "AAA", "CCC" }, GarageScript.MyVehicles.Select(v => v.Plate));
+
+        Do(CarPark, "key E");
+        Click("THREE");
+        Click("Take out");
+        Assert.Equal(1, Player.CurrentVehicle.Mods[VehicleModType.Brakes].Index);
+        Assert.True(GarageScript.MyVehicles[1].IsOut);
     }
 
     [Fact]
