@@ -138,7 +138,7 @@ public class BusJobScript : Script
             // All game controls are disabled every frame while the menu is open, so the mouse only
             // drives the menu.
             Controls.DisableAllControlActionsThisFrame(0);
-            Function.Call((GTA.Native.Hash)0xAAE7CE1D63167423); // Affiche le curseur de la souris
+            Function.Call(Hash.SET_MOUSE_CURSOR_THIS_FRAME); // Affiche le curseur de la souris
             DrawMenuUI();
             HandleMenuInput();
         }
@@ -310,13 +310,13 @@ public class BusJobScript : Script
 
     private void HandleMenuInput()
     {
-        float cursorX = Function.Call<float>((GTA.Native.Hash)0x11E65974A982637C, 0, 239);
-        float cursorY = Function.Call<float>((GTA.Native.Hash)0x11E65974A982637C, 0, 240);
+        float cursorX = Function.Call<float>(Hash.GET_DISABLED_CONTROL_NORMAL, 0, 239);
+        float cursorY = Function.Call<float>(Hash.GET_DISABLED_CONTROL_NORMAL, 0, 240);
 
-        bool isClick = Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, 24) || Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, 237);
+        bool isClick = Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, 24) || Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, 237);
         // A right click closes the menu, and it is checked before hover so a click in the same
         // frame cannot also start a route.
-        bool isEscape = Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, 25);
+        bool isEscape = Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, 25);
 
         if (isEscape) { isMenuOpen = false; return; }
 
@@ -392,20 +392,20 @@ public class BusJobScript : Script
 
     private void DrawRect(float x, float y, float width, float height, Color color)
     {
-        Function.Call((GTA.Native.Hash)0x3A618A217E5154F0, x, y, width, height, color.R, color.G, color.B, color.A);
+        Function.Call(Hash.DRAW_RECT, x, y, width, height, color.R, color.G, color.B, color.A);
     }
 
     private void DrawText(string text, float x, float y, float scale, Color color, bool centered)
     {
-        Function.Call((GTA.Native.Hash)0x66E0276CC5F6B9DA, 0);
-        Function.Call((GTA.Native.Hash)0x07C837F9A01C34C9, scale, scale);
-        Function.Call((GTA.Native.Hash)0xBE6B23FFA53FB442, color.R, color.G, color.B, color.A);
-        Function.Call((GTA.Native.Hash)0xC02F4DBFB51D988B, centered);
+        Function.Call(Hash.SET_TEXT_FONT, 0);
+        Function.Call(Hash.SET_TEXT_SCALE, scale, scale);
+        Function.Call(Hash.SET_TEXT_COLOUR, color.R, color.G, color.B, color.A);
+        Function.Call(Hash.SET_TEXT_CENTRE, centered);
         // Text is passed as a single "STRING" component; the text native after it fills in the
         // characters.
-        Function.Call((GTA.Native.Hash)0x25FBB336DF1804CB, "STRING");
-        Function.Call((GTA.Native.Hash)0x6C188BE134E074AA, text);
-        Function.Call((GTA.Native.Hash)0xCD015E5BB0D96A57, x, y);
+        Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, "STRING");
+        Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, text);
+        Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_TEXT, x, y);
     }
     
     /// <summary>

@@ -115,7 +115,7 @@ public class FishingScript : Script
         if (isSellMenuOpen)
         {
             Controls.DisableAllControlActionsThisFrame(ControlType.Player);
-            Function.Call((Hash)0xAAE7CE1D63167423); 
+            Function.Call(Hash.SET_MOUSE_CURSOR_THIS_FRAME); 
 
             DrawSellUI();
             HandleMenuMouseInput();
@@ -362,8 +362,8 @@ public class FishingScript : Script
         Function.Call(Hash.SET_TEXT_CENTRE, centered);
         // Text is drawn through a begin/add/end command sequence, so the font, scale, colour and
         // centring calls above must come before it each time.
-        Function.Call((Hash)0x25FBB336DF1804CB, "STRING");
-        Function.Call((Hash)0x6C188BE134E074AA, text);
+        Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, "STRING");
+        Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, text);
         Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_TEXT, x, y);
     }
 }

@@ -108,13 +108,13 @@ public class ImmobilierScript : Script
             
             // Cancel is checked before confirm, so if both are pressed in the same frame the
             // purchase is cancelled.
-            if (Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, (int)GTA.Control.VehicleDuck) || Game.IsKeyPressed(Keys.X))
+            if (Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, (int)GTA.Control.VehicleDuck) || Game.IsKeyPressed(Keys.X))
             {
                 isPlacingDoor = false;
                 pendingTierIndex = -1;
                 GTA.UI.Notification.PostTicker("~r~Purchase canceled.", false, false);
             }
-            else if (Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, (int)GTA.Control.Context))
+            else if (Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, (int)GTA.Control.Context))
             {
                 int price = tierPrices[pendingTierIndex];
                 // If the player cannot afford it, they stay in placement mode, so they can confirm
@@ -157,7 +157,7 @@ public class ImmobilierScript : Script
                     {
                         GTA.UI.Screen.ShowSubtitle("Push ~y~E~w~ to view real estate listings.", 2500);
                         
-                        if (Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, (int)GTA.Control.Context))
+                        if (Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, (int)GTA.Control.Context))
                         {
                             isMenuOpen = true;
                         }
@@ -177,7 +177,7 @@ public class ImmobilierScript : Script
                             if (player.Position.DistanceTo(house.DoorPosition) < 1.5f)
                             {
                                 GTA.UI.Screen.ShowSubtitle("Push ~g~E~w~ to enter your home.", 2500);
-                                if (Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, (int)GTA.Control.Context))
+                                if (Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, (int)GTA.Control.Context))
                                 {
                                     EnterHouse(house);
                                     // Stops the loop because EnterHouse moves the player, and any
@@ -198,7 +198,7 @@ public class ImmobilierScript : Script
                 if (player.Position.DistanceTo(currentInteriorExit) < 1.5f)
                 {
                     GTA.UI.Screen.ShowSubtitle("Push ~r~E~w~ to go out.", 2500);
-                    if (Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, (int)GTA.Control.Context))
+                    if (Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, (int)GTA.Control.Context))
                     {
                         ExitHouse();
                     }
@@ -212,7 +212,7 @@ public class ImmobilierScript : Script
                 // Player controls are blocked while the menu shows, so clicks do not fire or aim
                 // in the game.
                 GTA.Input.Controls.DisableAllControlActionsThisFrame(GTA.Input.ControlType.Player);
-                Function.Call((GTA.Native.Hash)0xAAE7CE1D63167423);
+                Function.Call(Hash.SET_MOUSE_CURSOR_THIS_FRAME);
 
                 DrawAgencyUI();
                 HandleMenuMouseInput();
@@ -228,9 +228,9 @@ public class ImmobilierScript : Script
         // TierIndex is used straight as an array index. Loaded values must stay within 0..3.
         currentInteriorExit = interiorCoords[house.TierIndex];
         // Called before moving the player, with the same destination coordinates.
-        Function.Call((GTA.Native.Hash)0x07503F7948F491A7, currentInteriorExit.X, currentInteriorExit.Y, currentInteriorExit.Z);
+        Function.Call(Hash.REQUEST_COLLISION_AT_COORD, currentInteriorExit.X, currentInteriorExit.Y, currentInteriorExit.Z);
         
-        Function.Call((GTA.Native.Hash)0x239A3351AC1DA385, player.Handle, currentInteriorExit.X, currentInteriorExit.Y, currentInteriorExit.Z, false, false, false);
+        Function.Call(Hash.SET_ENTITY_COORDS_NO_OFFSET, player.Handle, currentInteriorExit.X, currentInteriorExit.Y, currentInteriorExit.Z, false, false, false);
         
         isInsideHouse = true;
         GTA.UI.Notification.PostTicker("~g~Welcome home !", false, false);
@@ -240,9 +240,9 @@ public class ImmobilierScript : Script
     {
         Ped player = Game.Player.Character;
         
-        Function.Call((GTA.Native.Hash)0x07503F7948F491A7, lastOutsidePosition.X, lastOutsidePosition.Y, lastOutsidePosition.Z);
+        Function.Call(Hash.REQUEST_COLLISION_AT_COORD, lastOutsidePosition.X, lastOutsidePosition.Y, lastOutsidePosition.Z);
         
-        Function.Call((GTA.Native.Hash)0x239A3351AC1DA385, player.Handle, lastOutsidePosition.X, lastOutsidePosition.Y, lastOutsidePosition.Z, false, false, false);
+        Function.Call(Hash.SET_ENTITY_COORDS_NO_OFFSET, player.Handle, lastOutsidePosition.X, lastOutsidePosition.Y, lastOutsidePosition.Z, false, false, false);
         
         // Only the flag is cleared. currentInteriorExit keeps its old value until the next
         // EnterHouse.
@@ -269,13 +269,13 @@ public class ImmobilierScript : Script
 
     private void HandleMenuMouseInput()
     {
-        float mx = Function.Call<float>((GTA.Native.Hash)0x11E65974A982637C, 0, (int)GTA.Control.CursorX);
-        float my = Function.Call<float>((GTA.Native.Hash)0x11E65974A982637C, 0, (int)GTA.Control.CursorY);
+        float mx = Function.Call<float>(Hash.GET_DISABLED_CONTROL_NORMAL, 0, (int)GTA.Control.CursorX);
+        float my = Function.Call<float>(Hash.GET_DISABLED_CONTROL_NORMAL, 0, (int)GTA.Control.CursorY);
 
-        bool leftClick = Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, (int)GTA.Control.Attack) ||
-                         Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, (int)GTA.Control.CursorAccept); 
+        bool leftClick = Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, (int)GTA.Control.Attack) ||
+                         Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, (int)GTA.Control.CursorAccept); 
         
-        bool rightClick = Function.Call<bool>((GTA.Native.Hash)0x91AEF906BCA88877, 0, (int)GTA.Control.Aim);   
+        bool rightClick = Function.Call<bool>(Hash.IS_DISABLED_CONTROL_JUST_PRESSED, 0, (int)GTA.Control.Aim);   
 
         // Right click closes the menu before any hover or selection is worked out for this frame.
         if (rightClick) 
@@ -371,18 +371,18 @@ public class ImmobilierScript : Script
     private void DrawRect(float x, float y, float width, float height, Color color)
     {
         // Position and size are screen fractions (0..1), centred on x, y.
-        Function.Call((GTA.Native.Hash)0x3a618a217e5154f0, x, y, width, height, color.R, color.G, color.B, color.A);
+        Function.Call(Hash.DRAW_RECT, x, y, width, height, color.R, color.G, color.B, color.A);
     }
 
     private void DrawText(string text, float x, float y, float scale, Color color, bool centered)
     {
         // These calls run in a fixed order: styling first, then the text, then the draw at x, y.
-        Function.Call((GTA.Native.Hash)0x66E0276CC5F6B9DA, 0);
-        Function.Call((GTA.Native.Hash)0x07c837f9a01c34c9, scale, scale);
-        Function.Call((GTA.Native.Hash)0xbe6b23ffa53fb442, color.R, color.G, color.B, color.A);
-        Function.Call((GTA.Native.Hash)0xc02f4dbfb51d988b, centered);
-        Function.Call((GTA.Native.Hash)0x25fbb336df1804cb, "STRING");
-        Function.Call((GTA.Native.Hash)0x6c188be134e074aa, text);
-        Function.Call((GTA.Native.Hash)0xcd015e5bb0d96a57, x, y);
+        Function.Call(Hash.SET_TEXT_FONT, 0);
+        Function.Call(Hash.SET_TEXT_SCALE, scale, scale);
+        Function.Call(Hash.SET_TEXT_COLOUR, color.R, color.G, color.B, color.A);
+        Function.Call(Hash.SET_TEXT_CENTRE, centered);
+        Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, "STRING");
+        Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, text);
+        Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_TEXT, x, y);
     }
 }

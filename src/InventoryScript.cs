@@ -400,7 +400,7 @@ public class InventoryScript : Script
         Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, "STRING");
         // Adds the text as the string component of the display-text command started on the line
         // above.
-        Function.Call((Hash)0x6C188BE134E074AA, text);
+        Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, text);
         Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_TEXT, x, y);
     }
 }

@@ -69,7 +69,7 @@ public class MineScript : Script
 
         Blip sellBlip = World.CreateBlip(sellLocation);
         sellBlip.Sprite = (BlipSprite)500;
-        sellBlip.Color = (BlipColor)2;
+        sellBlip.Color = BlipColor.Green;
         sellBlip.Name = "Ore buyer";
         sellBlip.IsShortRange = true;
     }

@@ -247,7 +247,7 @@ public class RecyclerieScript : Script
         foreach (Vector3 pos in trashLocations)
         {
             Blip tBlip = World.CreateBlip(pos);
-            tBlip.Sprite = (BlipSprite)1; // Point
+            tBlip.Sprite = BlipSprite.Standard; // Point
             tBlip.Color = (BlipColor)52; // Dark Green
             tBlip.Name = "Trash";
             // Exact Vector3 positions are used as keys. StopSearchingAndDrop looks them up through

@@ -130,7 +130,7 @@ public class RestaurantScript : Script
             Controls.DisableAllControlActionsThisFrame(ControlType.Player);
             // This native is called every frame while the menu is open, alongside the menu drawing
             // and mouse handling.
-            Function.Call((Hash)0xAAE7CE1D63167423);
+            Function.Call(Hash.SET_MOUSE_CURSOR_THIS_FRAME);
             DrawRestaurantUI();
             HandleMouseInput();
         }

@@ -721,8 +721,7 @@ namespace ConcessionnaireMod
             // Bloquer les contrôles du jeu lorsque les menus s'affichent
             if (_menuOpen || _actionPromptOpen)
             {
-                // Native 0xAAE7CE1D63167423 : SET_MOUSE_CURSOR_THIS_FRAME
-                Function.Call((Hash)0xAAE7CE1D63167423);
+                Function.Call(Hash.SET_MOUSE_CURSOR_THIS_FRAME);
                 Function.Call(Hash.DISABLE_CONTROL_ACTION, 0, 1, true);  // Vision Caméra X
                 Function.Call(Hash.DISABLE_CONTROL_ACTION, 0, 2, true);  // Vision Caméra Y
                 // Control 24 is disabled here but still read in the menus through the
@@ -1232,8 +1231,7 @@ namespace ConcessionnaireMod
 
         private void DrawRect(float x, float y, float w, float h, Color c)
         {
-            // Native 0x3A618A217E5154F0 : DRAW_RECT
-            Function.Call((Hash)0x3A618A217E5154F0, x, y, w, h, c.R, c.G, c.B, c.A, false);
+            Function.Call(Hash.DRAW_RECT, x, y, w, h, c.R, c.G, c.B, c.A, false);
         }
 
         /// <summary>
@@ -1244,22 +1242,18 @@ namespace ConcessionnaireMod
         /// </summary>
         private void DrawText(string msg, float x, float y, float scale, Color c, bool center, bool alignRight = false)
         {
-            // Native 0x66E0276CC5F6B9DA : SET_TEXT_FONT(4 = Standard Style)
-            Function.Call((Hash)0x66E0276CC5F6B9DA, 4);
-            // Native 0x07C837F9A01C34C9 : SET_TEXT_SCALE
-            Function.Call((Hash)0x07C837F9A01C34C9, 0.0f, scale);
+            // Font 4 is the standard style.
+            Function.Call(Hash.SET_TEXT_FONT, 4);
+            Function.Call(Hash.SET_TEXT_SCALE, 0.0f, scale);
             // Colour channels go in as 0..255 ints taken straight from the System.Drawing Color,
             // including alpha.
             Function.Call(Hash.SET_TEXT_COLOUR, c.R, c.G, c.B, c.A);
             // When centring, x is the middle of the text. Otherwise x is its left edge, which is
             // why the vehicle rows pass a shifted x with center false.
             if (center) Function.Call(Hash.SET_TEXT_CENTRE, true);
-            // Native 0x6B3C4650BC8BEE47 : SET_TEXT_RIGHT_JUSTIFY
-            if (alignRight) Function.Call((Hash)0x6B3C4650BC8BEE47, true);
-            // Native 0x25FBB336DF1804CB : BEGIN_TEXT_COMMAND_DISPLAY_TEXT
-            Function.Call((Hash)0x25FBB336DF1804CB, "STRING");
-            // Native 0x6C188BE134E074AA : ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME
-            Function.Call((Hash)0x6C188BE134E074AA, msg);
+            if (alignRight) Function.Call(Hash.SET_TEXT_RIGHT_JUSTIFY, true);
+            Function.Call(Hash.BEGIN_TEXT_COMMAND_DISPLAY_TEXT, "STRING");
+            Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, msg);
             // y here is the top of the text, not its middle. Callers subtract about 0.011..0.013
             // from a row's centre so the text sits roughly centred vertically in its rectangle.
             Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_TEXT, x, y, 0);
