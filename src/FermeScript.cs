@@ -142,7 +142,7 @@ public class FermeScript : Script
             int elapsed = Game.GameTime - actionStartTime;
             // elapsed comes from Game.GameTime, so the bar tracks game-clock time rather than
             // frames. It is clamped so the fill never exceeds the background width.
-            float progress = Math.Min(1.0f, (float)elapsed / (float)actionDuration);
+            float progress = Math.Min(1.0f, (float)elapsed / actionDuration);
             
             DrawRect(0.5f, 0.85f, 0.20f, 0.02f, Color.FromArgb(100, 0, 0, 0));
             // Left edge is pinned at 0.40 (bar centre 0.5 minus half of 0.20), so the centre moves

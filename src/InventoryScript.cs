@@ -99,7 +99,7 @@ public class InventoryScript : Script
             // The thumb shrinks with the share of items visible but never below 0.05; e.g. 8 of 20
             // items gives 0.4 * 0.4 = 0.16.
             float thumbHeight = Math.Max(0.05f, scrollbarHeight * ((float)maxVisible / totalItems));
-            float scrollablePixels = (float)(totalItems - maxVisible);
+            float scrollablePixels = totalItems - maxVisible;
             // scrollIndex is between 0 and totalItems - maxVisible, so the thumb centre runs from
             // the top of the track to its bottom.
             float thumbY = scrollbarY + (thumbHeight / 2) + (scrollIndex / scrollablePixels) * (scrollbarHeight - thumbHeight);

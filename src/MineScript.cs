@@ -90,7 +90,7 @@ public class MineScript : Script
             int elapsed = Game.GameTime - harvestStartTime;
             // Clamped at 1 so the bar never grows past its background. For example, 2500 ms
             // elapsed out of 5000 gives 0.5, which shows as 50%.
-            float progress = Math.Min(1.0f, (float)elapsed / (float)harvestDuration);
+            float progress = Math.Min(1.0f, (float)elapsed / harvestDuration);
 
             DrawRect(0.5f, 0.85f, 0.2f, 0.02f, Color.FromArgb(100, 0, 0, 0));
             // Keeps the left edge fixed at 0.4: the centre moves right by half the growing width,
@@ -226,8 +226,7 @@ public class MineScript : Script
     /// </summary>
     private string CalculateHarvestDrop()
     {
-        System.Random rnd = random;
-        int roll = rnd.Next(1, 101);
+        int roll = random.Next(1, 101);
 
         // Level tiers are checked highest first, so each level falls into exactly one table.
         if (CurrentLevel >= 100)
@@ -301,7 +300,7 @@ public class MineScript : Script
 
         float barWidth = 0.25f;
         // At level 100 XP no longer carries over, so the bar stays at whatever remainder was left.
-        float progress = (float)CurrentXP / (float)currentThreshold;
+        float progress = (float)CurrentXP / currentThreshold;
         DrawRect(0.5f, 0.36f, barWidth, 0.015f, Color.FromArgb(100, 50, 50, 50));
         DrawRect(0.5f - (barWidth / 2) + ((barWidth * progress) / 2), 0.36f, barWidth * progress, 0.015f, mintGreen);
 

@@ -82,7 +82,7 @@ public class ToolboxScript : Script
             int start = Game.GameTime;
             while (Game.GameTime - start < repairTime)
             {
-                float p = (float)(Game.GameTime - start) / (float)repairTime;
+                float p = (float)(Game.GameTime - start) / repairTime;
                 Function.Call(Hash.DRAW_RECT, 0.5f, 0.9f, 0.3f, 0.03f, 0, 0, 0, 200);
                 // Bar grows from the left edge at 0.35: the centre starts at 0.35 and reaches 0.5
                 // as the width goes from 0 to 0.3.

@@ -57,7 +57,7 @@ namespace HospitalMod
                     0f, 0f, 0f,
                     0f, 0f, 0f,
                     1.5f, 1.5f, 0.5f,
-                    (int)MarkerColor.R, (int)MarkerColor.G, (int)MarkerColor.B, (int)MarkerColor.A,
+                    MarkerColor.R, MarkerColor.G, MarkerColor.B, MarkerColor.A,
                     false, false, 2, false, null, null, false
                 );
 
