@@ -401,13 +401,13 @@ public class DeliveryJobScript : Script
         restoState = "DRIVING";
 
         // Spawn Truck
-        Model truckHash = new Model(mission.TruckModel);
-        truckHash.Request(1000);
+        Model truckModel = new Model(mission.TruckModel);
+        truckModel.Request(1000);
         // If the model does not load within one second, no truck is created and the mission does
         // not start.
-        if (truckHash.IsLoaded)
+        if (truckModel.IsLoaded)
         {
-            activeTruck = World.CreateVehicle(truckHash, mission.TruckSpawn, mission.TruckHeading);
+            activeTruck = World.CreateVehicle(truckModel, mission.TruckSpawn, mission.TruckHeading);
             Game.Player.Character.SetIntoVehicle(activeTruck, VehicleSeat.Driver);
         }
         else
@@ -420,11 +420,11 @@ public class DeliveryJobScript : Script
         // Spawn Trailer (if model is defined)
         if (!string.IsNullOrEmpty(mission.TrailerModel))
         {
-            Model trailerHash = new Model(mission.TrailerModel);
-            trailerHash.Request(1000);
-            if (trailerHash.IsLoaded)
+            Model trailerModel = new Model(mission.TrailerModel);
+            trailerModel.Request(1000);
+            if (trailerModel.IsLoaded)
             {
-                activeTrailer = World.CreateVehicle(trailerHash, mission.TrailerSpawn, mission.TrailerHeading);
+                activeTrailer = World.CreateVehicle(trailerModel, mission.TrailerSpawn, mission.TrailerHeading);
                 // Physically attach the trailer behind the truck
                 Function.Call(Hash.ATTACH_VEHICLE_TO_TRAILER, activeTruck.Handle, activeTrailer.Handle, 10.0f);
             }

@@ -37,7 +37,7 @@ public class GarageScript : Script
 
     private Color mintGreen = Color.FromArgb(255, 152, 255, 152);
     private Color redImpound = Color.FromArgb(255, 231, 76, 60);
-    private Color hoverBg = Color.FromArgb(255, 200, 255, 200);
+    private Color hoverGreen = Color.FromArgb(255, 200, 255, 200);
     private Color blackBg = Color.FromArgb(220, 0, 0, 0);
 
     public GarageScript()
@@ -185,7 +185,7 @@ public class GarageScript : Script
             float yPos = 0.35f + (visibleCount * 0.05f);
             Color textColor = Color.White;
             if (selectedVehicle == sv) textColor = mintGreen;
-            else if (hoveredVehicle == sv) textColor = hoverBg;
+            else if (hoveredVehicle == sv) textColor = hoverGreen;
 
             string status = sv.IsOut ? "~r~(Out)~w~" : "~g~(Available)~w~";
             

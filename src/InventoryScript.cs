@@ -99,10 +99,10 @@ public class InventoryScript : Script
             // The thumb shrinks with the share of items visible but never below 0.05; e.g. 8 of 20
             // items gives 0.4 * 0.4 = 0.16.
             float thumbHeight = Math.Max(0.05f, scrollbarHeight * ((float)maxVisible / totalItems));
-            float scrollablePixels = totalItems - maxVisible;
+            float scrollableRows = totalItems - maxVisible;
             // scrollIndex is between 0 and totalItems - maxVisible, so the thumb centre runs from
             // the top of the track to its bottom.
-            float thumbY = scrollbarY + (thumbHeight / 2) + (scrollIndex / scrollablePixels) * (scrollbarHeight - thumbHeight);
+            float thumbY = scrollbarY + (thumbHeight / 2) + (scrollIndex / scrollableRows) * (scrollbarHeight - thumbHeight);
             
             DrawRect(scrollbarX, scrollbarY + scrollbarHeight/2, 0.015f, scrollbarHeight, Color.FromArgb(100, 255, 255, 255));
             DrawRect(scrollbarX, thumbY, 0.015f, thumbHeight, mintGreen);
@@ -178,10 +178,10 @@ public class InventoryScript : Script
             // Drag du thumb
             if (isDraggingScroll)
             {
-                float rect1Y = mouseY - scrollbarY - (thumbHeight / 2);
+                float relativeY = mouseY - scrollbarY - (thumbHeight / 2);
                 // The cursor position along the free part of the track maps to 0 to 1 and then to
                 // a row; the clamp below handles a cursor outside the track.
-                float ratio = rect1Y / (scrollbarHeight - thumbHeight);
+                float ratio = relativeY / (scrollbarHeight - thumbHeight);
                 scrollIndex = (int)Math.Round(ratio * maxScroll);
             }
 

@@ -277,7 +277,7 @@ public class VehiculeScript : Script
         float centerY = 0.965f;
 
         // 1. Pixel Art de la Jerrycan HD identique à ton inventaire (CC en haut + EEEE en bas)
-        string[] jerricann = {
+        string[] jerricanPixels = {
             "  CC  ",
             " EEEE ",
             " E  E ",
@@ -297,7 +297,7 @@ public class VehiculeScript : Script
         float startY = centerY - (barHeight / 2f);
 
         // Affichage des pixels HD de la jerrycan
-        DrawPixelArt(startX, startY, jerricann, jerricanPalette, pixelWidth, pixelHeight);
+        DrawPixelArt(startX, startY, jerricanPixels, jerricanPalette, pixelWidth, pixelHeight);
 
         // 2. Fond de la jauge d'essence (gris transparent)
         Function.Call(Hash.DRAW_RECT, centerX, centerY, barWidth, barHeight, 50, 50, 50, 200);

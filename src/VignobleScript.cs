@@ -359,17 +359,17 @@ public class VignobleScript : Script
 
         // The XP needed for the next level grows by 500 per level: 1000 at level 1, 3000 at level
         // 5. It must match the formula in AddXP.
-        int psGoal = 1000 + ((CurrentLevel - 1) * 500);
+        int nextLevelXP = 1000 + ((CurrentLevel - 1) * 500);
         DrawText($"Winemaker level : {CurrentLevel} / 100", 0.5f, 0.31f, 0.38f, Color.White, true);
 
         float barWidth = 0.25f;
-        float prog = (float)CurrentXP / psGoal;
+        float prog = (float)CurrentXP / nextLevelXP;
 
         DrawRect(0.5f, 0.36f, barWidth, 0.015f, Color.FromArgb(100, 50, 50, 50));
         // Left-anchored bar: the left edge is at 0.375 and the centre shifts by half the filled
         // width.
         DrawRect((0.5f - barWidth / 2.0f) + (barWidth * prog / 2.0f), 0.36f, barWidth * prog, 0.015f, wineColor);
-        DrawText($"{CurrentXP} / {psGoal} XP", 0.5f, 0.385f, 0.28f, Color.LightGray, true);
+        DrawText($"{CurrentXP} / {nextLevelXP} XP", 0.5f, 0.385f, 0.28f, Color.LightGray, true);
 
         // Display prices only. SellItemLogic sets the amounts actually paid.
         int[] sellPrices = { 30, 80, 100, 200, 350 };
@@ -531,14 +531,14 @@ public class VignobleScript : Script
 
         CurrentXP += amount;
 
-        int psGoal = 1000 + ((CurrentLevel - 1) * 500);
+        int nextLevelXP = 1000 + ((CurrentLevel - 1) * 500);
         // A while loop so that one large gain can raise several levels. Leftover XP carries over.
         // Example: 1200 XP at level 1 gives level 2 with 200 XP.
-        while (CurrentXP >= psGoal && CurrentLevel < 100)
+        while (CurrentXP >= nextLevelXP && CurrentLevel < 100)
         {
-            CurrentXP -= psGoal;
+            CurrentXP -= nextLevelXP;
             CurrentLevel++;
-            psGoal = 1000 + ((CurrentLevel - 1) * 500);
+            nextLevelXP = 1000 + ((CurrentLevel - 1) * 500);
 
             if (CurrentLevel == 5) GTA.UI.Notification.PostTicker("~p~Level reached !~w~\nYou unlock the ~y~Grape jam~w~ !", true, false);
             else if (CurrentLevel == 30) GTA.UI.Notification.PostTicker("~p~Level reached !~w~\nYou unlock the ~y~White wine~w~ !", true, false);
