@@ -43,7 +43,7 @@ public class MineScript : Script
     private string[] sellItems = new[] { "Coal", "Copper ingot", "Iron ingot", "Silver ingot", "Gold ingot" };
 
     private Color mintGreen = Color.FromArgb(255, 152, 255, 152);
-    private Color orangeColor = Color.FromArgb(255, 241, 196, 15);
+    private Color yellowTheme = Color.FromArgb(255, 241, 196, 15);
     private Color blackBg = Color.FromArgb(220, 0, 0, 0);
 
     public MineScript()
@@ -95,7 +95,7 @@ public class MineScript : Script
             DrawRect(0.5f, 0.85f, 0.2f, 0.02f, Color.FromArgb(100, 0, 0, 0));
             // Keeps the left edge fixed at 0.4: the centre moves right by half the growing width,
             // so at progress 0.5 the centre is 0.45 and the width 0.1.
-            DrawRect(0.4f + (0.1f * progress), 0.85f, 0.2f * progress, 0.02f, orangeColor);
+            DrawRect(0.4f + (0.1f * progress), 0.85f, 0.2f * progress, 0.02f, yellowTheme);
             DrawText($"Mining in progress... {(int)(progress * 100)}%", 0.5f, 0.81f, 0.35f, Color.White, true);
 
             if (progress >= 1.0f)
@@ -261,16 +261,16 @@ public class MineScript : Script
     private void DrawCraftUI()
     {
         DrawRect(0.5f, 0.5f, 0.3f, 0.45f, blackBg);
-        DrawRect(0.5f, 0.28f, 0.3f, 0.008f, orangeColor);
+        DrawRect(0.5f, 0.28f, 0.3f, 0.008f, yellowTheme);
 
-        DrawText("Foundry", 0.5f, 0.3f, 0.5f, orangeColor, true);
+        DrawText("Foundry", 0.5f, 0.3f, 0.5f, yellowTheme, true);
 
         for (int i = 0; i < craftItems.Length; i++)
         {
             // These row positions must match the hit boxes in HandleMenuMouseInput, which use 0.40
             // plus 0.06 per row.
             float yPos = 0.40f + (i * 0.06f);
-            Color textColor = (hoveredCraftItem == craftItems[i]) ? orangeColor : Color.White;
+            Color textColor = (hoveredCraftItem == craftItems[i]) ? yellowTheme : Color.White;
             string suffix = "";
 
             // Suffix indices follow the order of craftItems; reordering that array shifts the
@@ -296,7 +296,7 @@ public class MineScript : Script
         // XP needed for the next level grows by 500 per level: 1000 at level 1 and 5500 at level
         // 10. AddXP uses the same formula.
         int currentThreshold = 1000 + ((CurrentLevel - 1) * 500);
-        DrawText($"Mining level : {CurrentLevel} / 100", 0.5f, 0.31f, 0.38f, orangeColor, true);
+        DrawText($"Mining level : {CurrentLevel} / 100", 0.5f, 0.31f, 0.38f, yellowTheme, true);
 
         float barWidth = 0.25f;
         // At level 100 XP no longer carries over, so the bar stays at whatever remainder was left.
