@@ -1110,7 +1110,7 @@ namespace ConcessionnaireMod
             // takes too long, the check below rejects the purchase before any money is taken.
             vehicleModel.Request(2000);
 
-            if (!vehicleModel.IsValid || !vehicleModel.IsLoaded)
+            if (!vehicleModel.IsLoaded)
             {
                 GTA.UI.Notification.PostTicker("~r~Error : Model not found.", true, true);
                 return;
